@@ -121,7 +121,6 @@ namespace Dbasic.EnhancedControls
     public class CEnhancedTable : DataGridView
     {
         public string name;
-        public int SelectedRow = -1;
         private b4p app;
 
         public CEnhancedTable(b4p app, string name)
@@ -145,7 +144,6 @@ namespace Dbasic.EnhancedControls
             this.CellClick += delegate(object s, DataGridViewCellEventArgs e)
             {
                 if (e.RowIndex < 0 || e.ColumnIndex < 0) return;
-                this.SelectedRow = e.RowIndex;
                 Subs.Raise(this.app, this.name + "_selectionchanged", this.Columns[e.ColumnIndex].Name, e.RowIndex.ToString());
             };
         }
@@ -153,6 +151,18 @@ namespace Dbasic.EnhancedControls
         public void AddCol(string title, int width)
         {
             this.Columns[this.Columns.Add(title, title)].Width = width;
+        }
+
+        public int SelectedRow
+        {
+            get { return this.SelectedRows.Count > 0 ? this.SelectedRows[0].Index : -1; }
+        }
+
+        // No row is selected until one is tapped.
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            this.ClearSelection();
         }
 
         public string Cell(string column, int row)
@@ -164,7 +174,6 @@ namespace Dbasic.EnhancedControls
         {
             this.Rows.Clear();
             this.Columns.Clear();
-            this.SelectedRow = -1;
         }
     }
 

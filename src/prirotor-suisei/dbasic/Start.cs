@@ -108,9 +108,9 @@ namespace Dbasic
         private void fillcomettable()
         {
             this.__main_tblobj.Clear();
-            this.__main_tblobj.AddCol("Name", 135);
+            this.__main_tblobj.AddCol("Name", 118);
             this.__main_tblobj.AddCol("q", 40);
-            this.__main_tblobj.AddCol("T", 65);
+            this.__main_tblobj.AddCol("T", 80);
             int count = this.cometlines().Length;
             for (int i = 0; i < count; i++)
             {
