@@ -32,12 +32,12 @@ namespace Dbasic
         private string __main_showephem()
         {
             bool radec = this.var__main_ephemmode == 0;
-            this.__main_imgbuttsubhead.Text = radec ? "Date            RA              Dec" : "Date            \u0394 AU    r AU    mag";
+            this.__main_imgbuttsubhead.Text = radec ? "Date        RA               Dec" : "Date        \u0394 AU       r AU       mag";
             this.__main_butttoggledata.Text = radec ? "show \u0394, r, mag" : "show RA, Dec";
             this.__main_lstephem.Items.Clear();
             foreach (string[] row in this.var__main_ephem)
             {
-                this.__main_lstephem.Items.Add(row[0] + "   " + (radec ? row[1] + "   " + row[2] : row[3] + "   " + row[4] + "   " + row[5]));
+                this.__main_lstephem.Items.Add(row[0].Substring(5) + "    " + (radec ? row[1] + "    " + row[2] : row[3] + "    " + row[4] + "    " + row[5]));
             }
             return "";
         }
@@ -109,8 +109,8 @@ namespace Dbasic
             for (int d = -365; d <= 365; d += 3) this.__main_keplerorbitcomet(str(jd + d), "true");
             g.FillEllipse(Brushes.White, x - 3, y - 3, 6, 6);
             g.DrawString(this.var__main_cometname, font, Brushes.White, x + 4, y);
-            g.DrawString("above / below the ecliptic", font, Brushes.Cyan, 2, 22);
-            g.DrawString("below", font, Brushes.Magenta, 2 + g.MeasureString("above / ", font).Width, 22);
+            g.DrawString("above the ecliptic", font, Brushes.Cyan, 2, 22);
+            g.DrawString("below the ecliptic", font, Brushes.Magenta, 2, 36);
             this.__main_buttcomorb.Text = text;
             this.__main_computecomet();
             this.__main_frmorbit.Show();
@@ -164,7 +164,7 @@ namespace Dbasic
             this.mapmark(g, this.var__main_longitude, this.var__main_latitude, Brushes.Red, "");
             this.mapmark(g, sunlon, sundec, Brushes.Yellow, "");
             this.mapmark(g, ra - gmst, dec, Brushes.White, this.var__main_cometname);
-            this.__main_imgbuttcoords.Text = "RA " + this.__main_degreera(str(ra)) + " Dec " + this.__main_degreede(str(dec))
+            this.__main_imgbuttcoords.Text = "RA " + this.__main_degreera(str(ra)) + " Dec " + this.__main_degreedhm(str(dec))
                 + "  l " + num(this.__main_galactic(str(ra), str(dec), "l")).ToString("0.0", cul) + "  b " + num(this.__main_galactic(str(ra), str(dec), "b")).ToString("0.0", cul);
             g.FillRectangle(Brushes.Black, 0, 160, 240, 92);
             g.DrawLine(Pens.Gray, 0, 206, 240, 206);
