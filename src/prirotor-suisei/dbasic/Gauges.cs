@@ -44,16 +44,18 @@ namespace Dbasic
             return g;
         }
 
-        // The comet's distances from the Earth and the Sun, in AU and million km, as odometer digits.
+        // The comet's distances from the Earth and the Sun, in AU and million km, as odometer digits; returns the digits shown.
         private string __main_odometer()
         {
             Graphics g = this.cleargauge();
             Font font = this.__main_frmmain.Font;
             string[] titles = { "\u0394 AU", "\u0394 Mkm", "r AU", "r Mkm" };
             double[] values = { this.var__main_delta, this.var__main_delta * 149.5978707, this.var__main_r, this.var__main_r * 149.5978707 };
+            string shown = "";
             for (int i = 0; i < 4; i++)
             {
                 string digits = values[i].ToString(i % 2 == 0 ? "000.000" : "00000.0", cul);
+                shown += (i > 0 ? " " : "") + digits;
                 int y = 24 + i * 20;
                 g.DrawString(titles[i], font, Brushes.White, 88, y + 1);
                 for (int j = 0; j < digits.Length; j++)
@@ -63,7 +65,7 @@ namespace Dbasic
                     g.DrawString(digits[j].ToString(), font, j > digits.IndexOf('.') ? Brushes.Orange : Brushes.White, 151 + j * 12, y + 1);
                 }
             }
-            return "";
+            return shown;
         }
 
         // The Moon now: phase image, age, illuminated fraction, altitude and azimuth.
