@@ -28,6 +28,16 @@ namespace Suisei.Tests
             return (string)((Delegate)app.htSubs["__main_" + name]).DynamicInvoke(args);
         }
 
+        public static double Num(string text)
+        {
+            return double.Parse(text, b4p.cul);
+        }
+
+        public static string Str(double value)
+        {
+            return value.ToString("R", b4p.cul);
+        }
+
         public static T Get<T>(b4p app, string name)
         {
             return (T)app.htControls["__main_" + name];

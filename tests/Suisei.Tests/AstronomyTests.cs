@@ -7,20 +7,15 @@ namespace Suisei.Tests
     // The reference values of Meeus, Astronomical Algorithms (examples 7.a, 7.b, 12.a, 13.b, 25.a, 30.a).
     public class AstronomyTests
     {
-        private static double Num(string text)
-        {
-            return double.Parse(text, b4p.cul);
-        }
-
         [Fact]
         public void JulianDayFromLocalTicks()
         {
             b4p app = App.Start();
-            Assert.Equal(2446895.5, Num(App.Sub(app, "juliandate", new DateTime(1987, 4, 10).Ticks.ToString())), 6);
-            Assert.Equal(2436116.31, Num(App.Sub(app, "juliandate", new DateTime(1957, 10, 4).AddDays(0.81).Ticks.ToString())), 6);
+            Assert.Equal(2446895.5, App.Num(App.Sub(app, "juliandate", new DateTime(1987, 4, 10).Ticks.ToString())), 6);
+            Assert.Equal(2436116.31, App.Num(App.Sub(app, "juliandate", new DateTime(1957, 10, 4).AddDays(0.81).Ticks.ToString())), 6);
             app.var__main_timezone = 5.5;
-            Assert.Equal(2446895.5 - 5.5 / 24, Num(App.Sub(app, "juliandate", new DateTime(1987, 4, 10).Ticks.ToString())), 6);
-            Assert.Equal("1987-04-10 00:00", App.Sub(app, "jddatetime", (2446895.5 - 5.5 / 24).ToString("R"), "yyyy-MM-dd HH:mm"));
+            Assert.Equal(2446895.5 - 5.5 / 24, App.Num(App.Sub(app, "juliandate", new DateTime(1987, 4, 10).Ticks.ToString())), 6);
+            Assert.Equal("1987-04-10 00:00", App.Sub(app, "jddatetime", (2446895.5 - 5.5 / 24).ToString("R", b4p.cul), "yyyy-MM-dd HH:mm"));
         }
 
         [Fact]
@@ -30,9 +25,9 @@ namespace Suisei.Tests
             app.var__main_jd = 2446895.5;
             App.Sub(app, "computecomet");
             Assert.Equal(197.693195, app.var__main_lst, 5);
-            Assert.Equal("13:10:46", App.Sub(app, "degreetimemmss", app.var__main_lst.ToString("R")));
+            Assert.Equal("13:10:46", App.Sub(app, "degreetimemmss", app.var__main_lst.ToString("R", b4p.cul)));
             app.var__main_jd = 2448908.5;
-            Assert.Equal(199.90988, Num(App.Sub(app, "sunposition")), 4);
+            Assert.Equal(199.90988, App.Num(App.Sub(app, "sunposition")), 4);
             Assert.Equal(0.99766, app.var__main_sunr, 5);
         }
 
@@ -44,7 +39,7 @@ namespace Suisei.Tests
             app.var__main_q = 0.9;
             app.var__main_t = 2451545;
             app.var__main_w = app.var__main_node = app.var__main_incl = 0;
-            App.Sub(app, "keplerorbitcomet", (2451545 + 5 / 0.9856076686).ToString("R"), "false");
+            App.Sub(app, "keplerorbitcomet", (2451545 + 5 / 0.9856076686).ToString("R", b4p.cul), "false");
             double e = 5.554589 * Math.PI / 180;
             Assert.Equal(Math.Cos(e) - 0.1, app.var__main_x, 6);
             Assert.Equal(Math.Sqrt(0.99) * Math.Sin(e), app.var__main_y, 6);
@@ -58,8 +53,8 @@ namespace Suisei.Tests
         {
             b4p app = App.Start();
             app.var__main_e = eccentricity;
-            Assert.Equal(app.var__main_q, Num(App.Sub(app, "keplerorbitcomet", app.var__main_t.ToString("R"), "false")), 9);
-            Assert.True(Num(App.Sub(app, "keplerorbitcomet", (app.var__main_t + 30).ToString("R"), "false")) > app.var__main_q + 0.1);
+            Assert.Equal(app.var__main_q, App.Num(App.Sub(app, "keplerorbitcomet", app.var__main_t.ToString("R", b4p.cul), "false")), 9);
+            Assert.True(App.Num(App.Sub(app, "keplerorbitcomet", (app.var__main_t + 30).ToString("R", b4p.cul), "false")) > app.var__main_q + 0.1);
         }
 
         [Fact]
@@ -70,7 +65,7 @@ namespace Suisei.Tests
             app.var__main_latitude = 38 + 55 / 60.0 + 17 / 3600.0;
             app.var__main_jd = 2446895.5 + (19 + 21 / 60.0) / 24;
             App.Sub(app, "computecomet");
-            Assert.Equal(15.1249, Num(App.Sub(app, "azimuth", "347.3193375", "-6.719892")), 2);
+            Assert.Equal(15.1249, App.Num(App.Sub(app, "azimuth", "347.3193375", "-6.719892")), 2);
             Assert.Equal(248.0337, app.var__main_az, 2);
         }
 
@@ -78,9 +73,9 @@ namespace Suisei.Tests
         public void GalacticCoordinates()
         {
             b4p app = App.Start();
-            Assert.Equal(90, Num(App.Sub(app, "galactic", "192.85948", "27.12825", "b")), 6);
-            Assert.Equal(0, Num(App.Sub(app, "galactic", "266.40499", "-28.93617", "b")), 2);
-            Assert.Equal(0, (Num(App.Sub(app, "galactic", "266.40499", "-28.93617", "l")) + 180) % 360 - 180, 2);
+            Assert.Equal(90, App.Num(App.Sub(app, "galactic", "192.85948", "27.12825", "b")), 6);
+            Assert.Equal(0, App.Num(App.Sub(app, "galactic", "266.40499", "-28.93617", "b")), 2);
+            Assert.Equal(0, (App.Num(App.Sub(app, "galactic", "266.40499", "-28.93617", "l")) + 180) % 360 - 180, 2);
         }
 
         [Fact]

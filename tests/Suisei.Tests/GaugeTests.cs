@@ -9,11 +9,6 @@ namespace Suisei.Tests
 {
     public class GaugeTests
     {
-        private static double Num(string text)
-        {
-            return double.Parse(text, b4p.cul);
-        }
-
         [Fact]
         public void TheOdometerShowsTheCometsDistances()
         {
@@ -32,7 +27,7 @@ namespace Suisei.Tests
         {
             b4p app = App.Start();
             app.var__main_jd = 2448724.5;
-            Assert.Equal(133.16, Num(App.Sub(app, "moonlongitude")), 0.5);
+            Assert.Equal(133.16, App.Num(App.Sub(app, "moonlongitude")), 0.5);
             Assert.Equal(-3.23, app.var__main_moonlat, 0.5);
             app.var__main_jd = 2460335.246;
             App.Sub(app, "computecomet");
@@ -64,10 +59,10 @@ namespace Suisei.Tests
             foreach (string point in points)
             {
                 string[] c = point.Split(',');
-                Assert.Equal(0, Num(App.Sub(app, "azimuth", (Num(c[0]) + 180).ToString(b4p.cul), c[1])), 2);
+                Assert.Equal(0, App.Num(App.Sub(app, "azimuth", (App.Num(c[0]) + 180).ToString(b4p.cul), c[1])), 2);
             }
             string[] zenith = Regex.Match(kml, "Zenith</name><Point><coordinates>([^ ]*) ").Groups[1].Value.Split(',');
-            Assert.True(Num(App.Sub(app, "azimuth", (Num(zenith[0]) + 180).ToString(b4p.cul), zenith[1])) > 89.99);
+            Assert.True(App.Num(App.Sub(app, "azimuth", (App.Num(zenith[0]) + 180).ToString(b4p.cul), zenith[1])) > 89.99);
         }
     }
 }

@@ -8,11 +8,6 @@ namespace Suisei.Tests
 {
     public class TableTests
     {
-        private static string Str(double value)
-        {
-            return value.ToString("R", b4p.cul);
-        }
-
         [Fact]
         public void TheEphemerisAgreesWithTheCometAtItsDatesAndTogglesItsColumns()
         {
@@ -22,10 +17,10 @@ namespace Suisei.Tests
             Assert.Equal(30, list.Items.Count);
             app.var__main_jd = DateTime.Today.AddDays(10).Ticks / 864e9 + 1721425.5;
             App.Sub(app, "computecomet");
-            string ra = App.Sub(app, "degreera", Str(app.var__main_ra)), delta = app.var__main_delta.ToString("0.000", b4p.cul);
+            string ra = App.Sub(app, "degreera", App.Str(app.var__main_ra)), delta = app.var__main_delta.ToString("0.000", b4p.cul);
             Assert.StartsWith(DateTime.Today.AddDays(10).ToString("MM-dd"), (string)list.Items[10]);
             Assert.Contains(ra, (string)list.Items[10]);
-            Assert.Contains(App.Sub(app, "degreede", Str(app.var__main_dec)), (string)list.Items[10]);
+            Assert.Contains(App.Sub(app, "degreede", App.Str(app.var__main_dec)), (string)list.Items[10]);
             App.Sub(app, "butttoggledata_click");
             Assert.Contains(delta, (string)list.Items[10]);
             Assert.DoesNotContain(ra, (string)list.Items[10]);
@@ -42,7 +37,7 @@ namespace Suisei.Tests
             Assert.Equal(30, table.RowCount);
             app.var__main_jd = DateTime.Today.AddDays(3).Ticks / 864e9 + 1721425.5 - 5.5 / 24;
             App.Sub(app, "computecomet");
-            double alt = double.Parse(App.Sub(app, "azimuth", Str(app.var__main_ra), Str(app.var__main_dec)), b4p.cul);
+            double alt = double.Parse(App.Sub(app, "azimuth", App.Str(app.var__main_ra), App.Str(app.var__main_dec)), b4p.cul);
             Assert.Equal(DateTime.Today.AddDays(3).ToString("yyyy-MM-dd"), table.Cell("Date", 2));
             Assert.Equal(alt.ToString("0.0", b4p.cul), table.Cell("Alt", 2));
         }
@@ -53,7 +48,7 @@ namespace Suisei.Tests
             b4p app = App.Start("comet=1\n");
             App.Sub(app, "mnuplotorbit_click");
             Bitmap view = (Bitmap)App.Get<CEnhancedForm>(app, "frmorbit").BackgroundImage;
-            App.Sub(app, "keplerorbitcomet", Str(app.var__main_jd + 31), "false");
+            App.Sub(app, "keplerorbitcomet", App.Str(app.var__main_jd + 31), "false");
             double scale = app.var__main_orbitscale;
             int color = view.GetPixel((int)(120 + app.var__main_x * scale), (int)(136 - app.var__main_y * scale)).ToArgb();
             Assert.True(color == Color.Cyan.ToArgb() || color == Color.Magenta.ToArgb());
@@ -67,8 +62,8 @@ namespace Suisei.Tests
             b4p app = App.Start();
             App.Sub(app, "mnucharts_click");
             CEnhancedForm charts = App.Get<CEnhancedForm>(app, "frmsunearth");
-            Assert.Equal("Sidereal Time " + App.Sub(app, "degreetimemmss", Str(app.var__main_lst)), App.Get<CEnhancedImageButton>(app, "imgbuttsid").Text);
-            Assert.StartsWith("RA " + App.Sub(app, "degreera", Str(app.var__main_ra)), App.Get<CEnhancedImageButton>(app, "imgbuttcoords").Text);
+            Assert.Equal("Sidereal Time " + App.Sub(app, "degreetimemmss", App.Str(app.var__main_lst)), App.Get<CEnhancedImageButton>(app, "imgbuttsid").Text);
+            Assert.StartsWith("RA " + App.Sub(app, "degreera", App.Str(app.var__main_ra)), App.Get<CEnhancedImageButton>(app, "imgbuttcoords").Text);
             Assert.Equal(Color.Red.ToArgb(), ((Bitmap)charts.BackgroundImage).GetPixel(120, 43).ToArgb());
             Assert.True(App.Get<CEnhancedTimer>(app, "timersid").Enabled);
             charts.Close();
