@@ -136,7 +136,13 @@ namespace Dbasic.EnhancedControls
 
         public Color propColor
         {
-            set { this.BackgroundColor = value; this.DefaultCellStyle.BackColor = value; this.DefaultCellStyle.ForeColor = Color.White; }
+            set { this.BackgroundColor = value; this.DefaultCellStyle.BackColor = value; }
+        }
+
+        protected override void OnForeColorChanged(EventArgs e)
+        {
+            this.DefaultCellStyle.ForeColor = this.ForeColor;
+            base.OnForeColorChanged(e);
         }
 
         public void AddEvents()
