@@ -88,10 +88,15 @@ namespace Dbasic
             return File.ReadAllText(Path.Combine(this.AppPath, this.var__main_cometfile)).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
-        // Reads that line of the comet file (the Minor Planet Center's one-line format) into the elements; returns the name.
+        // Reads that line of the comet file into the elements; returns the name.
         private string __main_getcometdata(string var__main_index)
         {
-            string line = this.cometlines()[int.Parse(var__main_index, cul)];
+            return this.parsecomet(this.cometlines()[int.Parse(var__main_index, cul)]);
+        }
+
+        // A line of the Minor Planet Center's one-line comet format into the elements; returns the name.
+        private string parsecomet(string line)
+        {
             DateTime month = new DateTime(int.Parse(line.Substring(14, 4), cul), int.Parse(line.Substring(19, 2), cul), 1);
             this.var__main_t = month.Ticks / 864e9 + 1721425.5 + num(line.Substring(22, 7)) - 1;
             this.var__main_q = num(line.Substring(30, 9));
@@ -111,10 +116,9 @@ namespace Dbasic
             this.__main_tblobj.AddCol("Name", 118);
             this.__main_tblobj.AddCol("q", 40);
             this.__main_tblobj.AddCol("T", 80);
-            int count = this.cometlines().Length;
-            for (int i = 0; i < count; i++)
+            foreach (string line in this.cometlines())
             {
-                this.__main_getcometdata(i.ToString(cul));
+                this.parsecomet(line);
                 this.__main_tblobj.Rows.Add(this.var__main_cometname, this.var__main_q.ToString("0.000", cul), this.__main_jddatetime(str(this.var__main_t), "yyyy-MM-dd"));
             }
             this.__main_getcometdata(this.var__main_comet.ToString(cul));
