@@ -28,7 +28,7 @@ namespace Suisei.Tests
             b4p app = App.Start();
             app.var__main_jd = 2448724.5;
             Assert.Equal(133.16, App.Num(App.Sub(app, "moonlongitude")), 0.5);
-            Assert.Equal(-3.23, app.var__main_moonlat, 0.5);
+            Assert.Equal(-3.229126, app.var__main_moonlat, 0.005);
             app.var__main_jd = 2460335.246;
             App.Sub(app, "computecomet");
             App.Sub(app, "mnumoon_click");

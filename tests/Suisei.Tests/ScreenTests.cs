@@ -26,6 +26,9 @@ namespace Suisei.Tests
             Assert.Matches(@"^\d{1,2}:\d\d$", Text(app, "imgbuttnextset"));
             Assert.Contains("RA " + App.Sub(app, "degreera", app.var__main_ra.ToString("R", b4p.cul)), App.Get<CEnhancedLabel>(app, "labriseset").Text);
             Assert.Matches(@"^LT \d\d:\d\d:\d\d  UT \d\d:\d\d:\d\d  LST \d\d:\d\d:\d\d$", Text(app, "imgbuttclock"));
+            app.var__main_altitude = -5;
+            App.Sub(app, "timercomp_tick");
+            Assert.Matches(@"^\d{1,2}:\d\d$", Text(app, "imgbuttnextrise"));
         }
 
         [Fact]

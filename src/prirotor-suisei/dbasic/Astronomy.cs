@@ -204,7 +204,7 @@ namespace Dbasic
                 + 0.057066 * this.sind(2 * d - m - mp) + 0.053322 * this.sind(2 * d + mp) + 0.045758 * this.sind(2 * d - m)
                 - 0.040923 * this.sind(m - mp) - 0.034720 * this.sind(d) - 0.030383 * this.sind(m + mp))));
             this.var__main_moonlat = 5.128122 * this.sind(f) + 0.280602 * this.sind(mp + f) + 0.277693 * this.sind(mp - f) + 0.173237 * this.sind(2 * d - f)
-                + 0.055413 * this.sind(2 * d - f + mp) + 0.046271 * this.sind(2 * d - f - mp) + 0.032573 * this.sind(2 * d + f) + 0.017198 * this.sind(2 * mp + f);
+                + 0.055413 * this.sind(2 * d + f - mp) + 0.046271 * this.sind(2 * d - f - mp) + 0.032573 * this.sind(2 * d + f) + 0.017198 * this.sind(2 * mp + f);
             return str(this.var__main_moonlong);
         }
 

@@ -79,7 +79,7 @@ namespace Dbasic
         // Steps the comet's altitude over the next 24 h for its next rise, transit and set.
         private string __main_nextriseset()
         {
-            double jd0 = this.var__main_jd, step = 1.0 / 144, horizon = -0.0293 * Math.Sqrt(this.var__main_altitude);
+            double jd0 = this.var__main_jd, step = 1.0 / 144, horizon = -0.0293 * Math.Sqrt(Math.Max(0, this.var__main_altitude));
             double rise = -1, transit = -1, set = -1, riseaz = 0, setaz = 0, transitalt = 0, lastalt = 0, lastha = 0;
             string info = "";
             for (int k = 0; k <= 144; k++)

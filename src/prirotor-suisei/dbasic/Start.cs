@@ -106,7 +106,7 @@ namespace Dbasic
             this.var__main_incl = num(line.Substring(71, 8));
             this.var__main_h = num(line.Substring(91, 4));
             this.var__main_g = num(line.Substring(96, 4));
-            this.var__main_cometname = line.Substring(102).Trim();
+            this.var__main_cometname = line.Substring(102, Math.Min(56, line.Length - 102)).Trim();
             return this.var__main_cometname;
         }
 
