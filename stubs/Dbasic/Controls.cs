@@ -157,8 +157,9 @@ namespace Dbasic.EnhancedControls
         // A header tap sorts nothing: the subs read a tapped row's index as its line in the data.
         public void AddCol(string title, int width)
         {
-            this.Columns[this.Columns.Add(title, title)].Width = width;
-            this.Columns[title].SortMode = DataGridViewColumnSortMode.NotSortable;
+            DataGridViewColumn column = this.Columns[this.Columns.Add(title, title)];
+            column.Width = width;
+            column.SortMode = DataGridViewColumnSortMode.NotSortable;
         }
 
         public int SelectedRow
