@@ -1,6 +1,7 @@
 namespace Dbasic
 {
     using System;
+    using System.Drawing;
 
     // Time, coordinates, the Sun, the comet and the Moon (degrees; azimuth from north through east).
     public partial class b4p
@@ -112,7 +113,7 @@ namespace Dbasic
             if (var__main_plot == "true")
             {
                 float scale = (float)this.var__main_orbitscale;
-                this.__main_frmorbit.graphics.FillRectangle(this.var__main_z >= 0 ? System.Drawing.Brushes.Cyan : System.Drawing.Brushes.Magenta,
+                this.__main_frmorbit.graphics.FillRectangle(this.var__main_z >= 0 ? Brushes.Cyan : Brushes.Magenta,
                     120 + (float)this.var__main_x * scale - 1, 136 - (float)this.var__main_y * scale - 1, 2, 2);
             }
             return str(r);
