@@ -104,14 +104,13 @@ namespace Dbasic
             float ex = cx - (float)this.var__main_xs * scale, ey = cy + (float)this.var__main_ys * scale;
             g.FillEllipse(Brushes.DodgerBlue, ex - 3, ey - 3, 6, 6);
             g.DrawString("Earth", font, Brushes.DodgerBlue, ex + 4, ey);
-            string text = "r " + this.var__main_r.ToString("0.000", cul) + " AU   \u0394 " + this.var__main_delta.ToString("0.000", cul) + " AU";
+            this.__main_buttcomorb.Text = "r " + this.var__main_r.ToString("0.000", cul) + " AU   \u0394 " + this.var__main_delta.ToString("0.000", cul) + " AU";
             float x = cx + (float)this.var__main_x * scale, y = cy - (float)this.var__main_y * scale;
             for (int d = -365; d <= 365; d += 3) this.__main_keplerorbitcomet(str(jd + d), "true");
             g.FillEllipse(Brushes.White, x - 3, y - 3, 6, 6);
             g.DrawString(this.var__main_cometname, font, Brushes.White, x + 4, y);
             g.DrawString("above the ecliptic", font, Brushes.Cyan, 2, 22);
             g.DrawString("below the ecliptic", font, Brushes.Magenta, 2, 36);
-            this.__main_buttcomorb.Text = text;
             this.__main_computecomet();
             this.__main_frmorbit.Show();
             this.__main_frmorbit.Refresh();
