@@ -15,7 +15,7 @@ namespace Suisei.Tests
             Assert.Equal(2436116.31, App.Num(App.Sub(app, "juliandate", new DateTime(1957, 10, 4).AddDays(0.81).Ticks.ToString())), 6);
             app.var__main_timezone = 5.5;
             Assert.Equal(2446895.5 - 5.5 / 24, App.Num(App.Sub(app, "juliandate", new DateTime(1987, 4, 10).Ticks.ToString())), 6);
-            Assert.Equal("1987-04-10 00:00", App.Sub(app, "jddatetime", (2446895.5 - 5.5 / 24).ToString("R", b4p.cul), "yyyy-MM-dd HH:mm"));
+            Assert.Equal("1987-04-10 00:00", App.Sub(app, "jddatetime", App.Str(2446895.5 - 5.5 / 24), "yyyy-MM-dd HH:mm"));
         }
 
         [Fact]
@@ -25,7 +25,7 @@ namespace Suisei.Tests
             app.var__main_jd = 2446895.5;
             App.Sub(app, "computecomet");
             Assert.Equal(197.693195, app.var__main_lst, 5);
-            Assert.Equal("13:10:46", App.Sub(app, "degreetimemmss", app.var__main_lst.ToString("R", b4p.cul)));
+            Assert.Equal("13:10:46", App.Sub(app, "degreetimemmss", App.Str(app.var__main_lst)));
             app.var__main_jd = 2448908.5;
             Assert.Equal(199.90988, App.Num(App.Sub(app, "sunposition")), 4);
             Assert.Equal(0.99766, app.var__main_sunr, 5);
@@ -39,7 +39,7 @@ namespace Suisei.Tests
             app.var__main_q = 0.9;
             app.var__main_t = 2451545;
             app.var__main_w = app.var__main_node = app.var__main_incl = 0;
-            App.Sub(app, "keplerorbitcomet", (2451545 + 5 / 0.9856076686).ToString("R", b4p.cul), "false");
+            App.Sub(app, "keplerorbitcomet", App.Str(2451545 + 5 / 0.9856076686), "false");
             double e = 5.554589 * Math.PI / 180;
             Assert.Equal(Math.Cos(e) - 0.1, app.var__main_x, 6);
             Assert.Equal(Math.Sqrt(0.99) * Math.Sin(e), app.var__main_y, 6);
@@ -53,8 +53,8 @@ namespace Suisei.Tests
         {
             b4p app = App.Start();
             app.var__main_e = eccentricity;
-            Assert.Equal(app.var__main_q, App.Num(App.Sub(app, "keplerorbitcomet", app.var__main_t.ToString("R", b4p.cul), "false")), 9);
-            Assert.True(App.Num(App.Sub(app, "keplerorbitcomet", (app.var__main_t + 30).ToString("R", b4p.cul), "false")) > app.var__main_q + 0.1);
+            Assert.Equal(app.var__main_q, App.Num(App.Sub(app, "keplerorbitcomet", App.Str(app.var__main_t), "false")), 9);
+            Assert.True(App.Num(App.Sub(app, "keplerorbitcomet", App.Str(app.var__main_t + 30), "false")) > app.var__main_q + 0.1);
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.Text.RegularExpressions;
 using Dbasic;
 using Dbasic.EnhancedControls;
 using Xunit;
@@ -20,11 +19,11 @@ namespace Suisei.Tests
             App.Sub(app, "timercomp_tick");
             double now = DateTime.Now.Ticks / 864e9 + 1721425.5;
             Assert.InRange(app.var__main_jd, now - 0.001, now + 0.001);
-            Assert.Equal("Azm " + App.Sub(app, "degreedhm", app.var__main_az.ToString("R", b4p.cul)), Text(app, "imgbuttaz"));
-            Assert.Equal("Alt " + App.Sub(app, "degreedhm", app.var__main_alt.ToString("R", b4p.cul)), Text(app, "imgbuttalt"));
+            Assert.Equal("Azm " + App.Sub(app, "degreedhm", App.Str(app.var__main_az)), Text(app, "imgbuttaz"));
+            Assert.Equal("Alt " + App.Sub(app, "degreedhm", App.Str(app.var__main_alt)), Text(app, "imgbuttalt"));
             Assert.Matches(@"^\d{1,2}:\d\d$", Text(app, "imgbuttnextrise"));
             Assert.Matches(@"^\d{1,2}:\d\d$", Text(app, "imgbuttnextset"));
-            Assert.Contains("RA " + App.Sub(app, "degreera", app.var__main_ra.ToString("R", b4p.cul)), App.Get<CEnhancedLabel>(app, "labriseset").Text);
+            Assert.Contains("RA " + App.Sub(app, "degreera", App.Str(app.var__main_ra)), App.Get<CEnhancedLabel>(app, "labriseset").Text);
             Assert.Matches(@"^LT \d\d:\d\d:\d\d  UT \d\d:\d\d:\d\d  LST \d\d:\d\d:\d\d$", Text(app, "imgbuttclock"));
             app.var__main_altitude = -5;
             App.Sub(app, "timercomp_tick");

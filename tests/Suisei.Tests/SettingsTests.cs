@@ -69,7 +69,7 @@ namespace Suisei.Tests
             App.Sub(app, "mnudescription_click");
             Assert.Equal("Description", header.Text);
             Assert.Contains("Orbit: hyperbolic", text.Text);
-            Assert.Contains("Galactic l: " + double.Parse(App.Sub(app, "galactic", app.var__main_ra.ToString("R", b4p.cul), app.var__main_dec.ToString("R", b4p.cul), "l"), b4p.cul).ToString("0.00", b4p.cul), text.Text);
+            Assert.Contains("Galactic l: " + App.Num(App.Sub(app, "galactic", App.Str(app.var__main_ra), App.Str(app.var__main_dec), "l")).ToString("0.00", b4p.cul), text.Text);
             App.Sub(app, "tblobj_selectionchanged", "Name", "0");
             App.Sub(app, "mnudescription_click");
             Assert.Contains("Period: 75.", text.Text);

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Dbasic;
@@ -31,7 +32,7 @@ namespace Suisei.Tests
                 new[] { app.var__main_q, app.var__main_e, app.var__main_w, app.var__main_node, app.var__main_incl, app.var__main_h, app.var__main_g });
             App.Sub(app, "getcometdata", "0");
             Assert.Equal(2446470.9589, app.var__main_t, 6);
-            System.IO.File.AppendAllText(System.IO.Path.Combine(app.AppPath, "comets.txt"), App.File(app, "comets.txt").Split('\n')[0].PadRight(159) + "MPEC 2024-V05\n");
+            File.AppendAllText(Path.Combine(app.AppPath, "comets.txt"), App.File(app, "comets.txt").Split('\n')[0].PadRight(159) + "MPEC 2024-V05\n");
             Assert.Equal("1P/Halley", App.Sub(app, "getcometdata", "5"));
         }
     }

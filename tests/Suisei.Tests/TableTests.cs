@@ -37,7 +37,7 @@ namespace Suisei.Tests
             Assert.Equal(30, table.RowCount);
             app.var__main_jd = DateTime.Today.AddDays(3).Ticks / 864e9 + 1721425.5 - 5.5 / 24;
             App.Sub(app, "computecomet");
-            double alt = double.Parse(App.Sub(app, "azimuth", App.Str(app.var__main_ra), App.Str(app.var__main_dec)), b4p.cul);
+            double alt = App.Num(App.Sub(app, "azimuth", App.Str(app.var__main_ra), App.Str(app.var__main_dec)));
             Assert.Equal(DateTime.Today.AddDays(3).ToString("yyyy-MM-dd"), table.Cell("Date", 2));
             Assert.Equal(alt.ToString("0.0", b4p.cul), table.Cell("Alt", 2));
         }
