@@ -31,6 +31,18 @@ namespace Suisei.Tests
             Assert.Equal(0.99766, app.var__main_sunr, 5);
         }
 
+        // The shipped 2P/Encke 0.22 AU from the Earth, against ERFA's Earth with the same elements, J2000 throughout.
+        [Fact]
+        public void TheCometsPlaceReferredToTheEquinoxOfItsElements()
+        {
+            b4p app = App.Start("comet=1\n");
+            app.var__main_jd = 2462690.0;
+            App.Sub(app, "computecomet");
+            Assert.Equal(149.625, app.var__main_ra, 0.01);
+            Assert.Equal(-40.187, app.var__main_dec, 0.01);
+            Assert.Equal(0.2183, app.var__main_delta, 0.001);
+        }
+
         [Fact]
         public void KeplersEquationOfAnEllipticOrbit()
         {

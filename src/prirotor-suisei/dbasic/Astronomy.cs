@@ -64,8 +64,9 @@ namespace Dbasic
             double c = (1.914602 - 0.004817 * t - 0.000014 * t * t) * this.sind(m) + (0.019993 - 0.000101 * t) * this.sind(2 * m) + 0.000289 * this.sind(3 * m);
             this.var__main_sunlong = num(this.__main_ang(str(l0 + c)));
             this.var__main_sunr = 1.000001018 * (1 - e * e) / (1 + e * this.cosd(m + c));
-            this.var__main_xs = this.var__main_sunr * this.cosd(this.var__main_sunlong);
-            this.var__main_ys = this.var__main_sunr * this.sind(this.var__main_sunlong);
+            // The Sun's longitude stays of date; x and y are referred to J2000 like the comet's elements (precession 1.397 degrees a century).
+            this.var__main_xs = this.var__main_sunr * this.cosd(this.var__main_sunlong - 1.397 * t);
+            this.var__main_ys = this.var__main_sunr * this.sind(this.var__main_sunlong - 1.397 * t);
             return str(this.var__main_sunlong);
         }
 
